@@ -200,7 +200,7 @@ public class CannonShot_BallCol : MonoBehaviour
             AudioManager.Instance.PlaySound((int)Sounds.QuanKaiShi, 1);
             if (data.isShake)
             {
-                welvabex.LyGames.vibrate(10, -1);
+                lygame.LyGames.vibrate(10, -1);
             }
             
             

@@ -14,14 +14,14 @@ public class CannonShot_FailPanel : MonoBehaviour
     public GameObject gamePanel;
     private CannonShot_GameData data;
 
-    private welvabex.IPromoteAppData iPromoteAppData_1;
-    private welvabex.IPromoteAppData iPromoteAppData_2;
+    private lygame.IPromoteAppData iPromoteAppData_1;
+    private lygame.IPromoteAppData iPromoteAppData_2;
     private void OnEnable()
     {
         data = Singleton<CannonShot_DataManager>.Instance.data;
         if (data.currentLv>1)
         {
-            welvabex.LyAds.openAd(Singleton<Const>.Instance.AdList[8]);
+            lygame.LyAds.openAd(Singleton<Const>.Instance.AdList[8]);
         }
         currentLv.text = data.currentLv.ToString();
         for (int i = 0; i < data.keyCount; i++)
@@ -40,7 +40,7 @@ public class CannonShot_FailPanel : MonoBehaviour
             {
                 p.Add("success", 0 + "");
             }
-            welvabex.LyAnalytics.eventNum("ht_click");
+            lygame.LyAnalytics.eventNum("ht_click");
             CheckSDKButtonStatus();
         });
         promoBtn2.onClick.RemoveAllListeners();
@@ -54,7 +54,7 @@ public class CannonShot_FailPanel : MonoBehaviour
             {
                 p.Add("success", 0 + "");
             }
-            welvabex.LyAnalytics.eventNum("ht_click");
+            lygame.LyAnalytics.eventNum("ht_click");
             CheckSDKButtonStatus();
         });
     }
@@ -73,8 +73,8 @@ public class CannonShot_FailPanel : MonoBehaviour
     }
     private void CheckSDKButtonStatus()
     {
-        iPromoteAppData_1 = welvabex.LyGames.fetchPromoteAppData("1");
-        iPromoteAppData_2 = welvabex.LyGames.fetchPromoteAppData("2");
+        iPromoteAppData_1 = lygame.LyGames.fetchPromoteAppData("1");
+        iPromoteAppData_2 = lygame.LyGames.fetchPromoteAppData("2");
         if (iPromoteAppData_1 != null)
         {
             promoBtn1.gameObject.SetActive(true);

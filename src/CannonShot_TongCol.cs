@@ -47,7 +47,7 @@ public class CannonShot_TongCol : MonoBehaviour
             AudioManager.Instance.PlaySound(2, EnterTongPitch);
             if (data.isShake)
             {
-                welvabex.LyGames.vibrate(10);
+                lygame.LyGames.vibrate(10);
             }
             animator.Play("yuan", 0);
             shui = PathologicalGames.PoolManager.Pools["TX"].Spawn("shui");

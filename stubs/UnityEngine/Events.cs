@@ -1,0 +1,66 @@
+// Stand-in for the Unity engine's events (UnityEngine.Events): listeners added at run time,
+// called in the order added.
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+
+    public delegate void UnityAction<T0>(T0 arg0);
+
+    public abstract class UnityEventBase
+    {
+    }
+
+    public class UnityEvent : UnityEventBase
+    {
+        private readonly List<UnityAction> listeners = new List<UnityAction>();
+
+        public void AddListener(UnityAction call) => listeners.Add(call);
+        public void RemoveAllListeners() => listeners.Clear();
+
+        public void Invoke()
+        {
+            foreach (UnityAction call in listeners.ToArray())
+            {
+                call();
+            }
+        }
+    }
+
+    public class UnityEvent<T0> : UnityEventBase
+    {
+        private readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
+
+        public void AddListener(UnityAction<T0> call) => listeners.Add(call);
+
+        public void Invoke(T0 arg0)
+        {
+            foreach (UnityAction<T0> call in listeners.ToArray())
+            {
+                call(arg0);
+            }
+        }
+    }
+}
+
+namespace UnityEngine.SceneManagement
+{
+    /// <summary>The load happens at the end of the frame (Engine).</summary>
+    public static class SceneManager
+    {
+        public static void LoadScene(string sceneName)
+        {
+            Engine.LoadScene(sceneName);
+        }
+    }
+}
+
+namespace UnityEngine.Video
+{
+    /// <summary>Holds the url; nothing is played.</summary>
+    public class VideoPlayer : Behaviour
+    {
+        public string url;
+    }
+}
