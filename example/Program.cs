@@ -76,22 +76,33 @@ public static class Program
         }
     }
 
+    /// <summary>An object by the names from a scene root, joined by '/'; an active one first.</summary>
     private static GameObject Find(string path)
     {
-        return Engine.FindPath(path) ?? throw new ArgumentException("no object at " + path);
+        string[] parts = path.Split('/');
+        Transform found = Engine.Roots.Where(r => r.name == parts[0]).OrderBy(r => !r.activeSelf).Select(r => r.transform).FirstOrDefault();
+        foreach (string part in parts.Skip(1))
+        {
+            found = found?.Cast<Transform>().Where(c => c.name == part).OrderBy(c => !c.gameObject.activeSelf).FirstOrDefault();
+        }
+        return found?.gameObject ?? throw new ArgumentException("no object at " + path);
     }
 
     private static float Number(string text) => float.Parse(text, CultureInfo.InvariantCulture);
 
+    /// <summary>Runs a command; a tap, click or contact happens inside the next frame, as input does.</summary>
     private static void Command(string[] words)
     {
+        Action input = null;
         switch (words[0])
         {
             case "click":
-                Click(Find(words[1]));
+                GameObject clicked = Find(words[1]);
+                input = () => Click(clicked);
                 break;
             case "call":
-                Call(Find(words[1]), words[2], words.Skip(3).ToArray());
+                GameObject called = Find(words[1]);
+                input = () => Call(called, words[2], words.Skip(3).ToArray());
                 break;
             case "wait":
                 Run(Number(words[1]));
@@ -105,21 +116,29 @@ public static class Program
             case "land":
                 GameObject tong = MonoSingleton<CannonShot_GameCol>.Instance.Tongs[int.Parse(words[1])];
                 GameObject landing = Ball();
-                Engine.Touch(landing, tong, true);
-                Engine.Touch(landing, tong.transform.Find("TongDi").gameObject, true);
+                input = () =>
+                {
+                    Engine.Touch(landing, tong, true);
+                    Engine.Touch(landing, tong.transform.Find("TongDi").gameObject, true);
+                };
                 break;
             case "hit":
             case "leave":
-                Engine.Touch(Ball(), Find(words[1]), words[0] == "hit");
+                GameObject ball = Ball();
+                GameObject other = Find(words[1]);
+                input = () => Engine.Touch(ball, other, words[0] == "hit");
                 break;
             case "drag":
-                Find(words[1]).GetComponent<Scrollbar>().value = Number(words[2]);
+                Scrollbar bar = Find(words[1]).GetComponent<Scrollbar>();
+                input = () => bar.value = Number(words[2]);
                 break;
             case "scroll":
-                Find(words[1]).GetComponent<ScrollRect>().Scroll(new Vector2(Number(words[2]), Number(words[3])));
+                ScrollRect view = Find(words[1]).GetComponent<ScrollRect>();
+                input = () => view.Scroll(new Vector2(Number(words[2]), Number(words[3])));
                 break;
             case "tap":
-                EasyTouch.Tap(Find(words[1]));
+                GameObject tapped = Find(words[1]);
+                input = () => EasyTouch.Tap(tapped);
                 break;
             case "scene":
                 SceneManager.LoadScene(words[1]);
@@ -136,7 +155,7 @@ public static class Program
             default:
                 throw new ArgumentException("unknown command " + words[0]);
         }
-        Engine.Step(Frame);
+        Engine.Step(Frame, input);
     }
 
     private static void Click(GameObject go)

@@ -32,6 +32,31 @@ public sealed class Game
         return ("\n" + output).Split("\n> ");
     }
 
+    /// <summary>A game whose saved progress is at that level, signed in today.</summary>
+    public static Game At(int level, Action<JsonNode> change = null)
+    {
+        var game = new Game();
+        game.Signed();
+        game.Save(d =>
+        {
+            d["currentLv"] = level;
+            change?.Invoke(d);
+        });
+        return game;
+    }
+
+    /// <summary>What the nth command that starts with this text printed.</summary>
+    public static string After(string[] output, string command, int nth = 0)
+    {
+        return output.Where(o => o == command || o.StartsWith(command + "\n")).ElementAt(nth);
+    }
+
+    /// <summary>Lets n balls fall into bucket 0, one every 0.2 s.</summary>
+    public static IEnumerable<string> Land(int n, int bucket = 0)
+    {
+        return Enumerable.Range(0, n).SelectMany(_ => new[] { "wait 0.2", "land " + bucket });
+    }
+
     public JsonNode Data => JsonNode.Parse(File.ReadAllText(Path.Combine(Dir, "gameData_1.json")))!;
 
     /// <summary>Saves progress as the game would have, before a start.</summary>

@@ -76,8 +76,11 @@ namespace UnityEngine
             sceneToLoad = name;
         }
 
-        /// <summary>One frame: Start, fixed steps with physics, Update, Invoke, coroutines, tweens, LateUpdate, then the end of the frame.</summary>
-        public static void Step(float dt)
+        /// <summary>
+        /// One frame: Start, fixed steps with physics, the host's input (taps, clicks, contacts),
+        /// Update, Invoke, coroutines, tweens, LateUpdate, then the end of the frame.
+        /// </summary>
+        public static void Step(float dt, Action input = null)
         {
             frame++;
             clock += dt;
@@ -91,6 +94,14 @@ namespace UnityEngine
                 Physics.Step(Time.fixedDeltaTime);
             }
             Time.deltaTime = dt;
+            try
+            {
+                input?.Invoke();
+            }
+            catch (Exception e)
+            {
+                Report(e is TargetInvocationException ? e.InnerException : e);
+            }
             Send("Update");
             foreach (Pending due in invokes.Where(i => i.at <= Time.time + 1e-4f).OrderBy(i => i.at).ToList())
             {
@@ -572,7 +583,7 @@ namespace UnityEngine
                 bool engineType = t.Assembly == typeof(Engine).Assembly;
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsNotSerialized || f.IsInitOnly || (!engineType && !f.IsPublic && !f.IsDefined(typeof(SerializeField))))
+                    if (f.IsDefined(typeof(NonSerializedAttribute)) || f.IsInitOnly || (!engineType && !f.IsPublic && !f.IsDefined(typeof(SerializeField))))
                     {
                         continue;
                     }
@@ -610,19 +621,6 @@ namespace UnityEngine
                 return Activator.CreateInstance(value.GetType());
             }
             return value;
-        }
-
-        /// <summary>An object by the names from a scene root, joined by '/'.</summary>
-        public static GameObject FindPath(string path)
-        {
-            string[] parts = path.Split('/');
-            GameObject root = roots.FirstOrDefault(r => r.name == parts[0] && !r.destroyed);
-            if (root == null || parts.Length == 1)
-            {
-                return root;
-            }
-            Transform found = root.transform.Find(string.Join("/", parts.Skip(1)));
-            return found == null ? null : found.gameObject;
         }
     }
 }
