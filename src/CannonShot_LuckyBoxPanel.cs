@@ -181,6 +181,7 @@ public class CannonShot_LuckyBoxPanel : MonoBehaviour
                     }
                     else
                     {
+                        rotNum = 2;
                         coinCount = 100;
                         coinPrizeBg.SetActive(true);
                         AudioManager.Instance.PlaySound(16, 1f);
