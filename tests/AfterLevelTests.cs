@@ -63,7 +63,7 @@ public class AfterLevelTests
     {
         var game = At(1, d => d["currentSkinSchedule"] = 0.96);
         string[] o = game.Play([.. Pass(10), "wait 2", "show Canvas/passPanel", "click Canvas/passPanel/unlockBtn", "show Canvas", "show GameCol/Guan"]);
-        Assert.Contains("Skin1(Clone)", After(o, "show Canvas/passPanel"));
+        Assert.Matches(@"Skin1\(Clone\) pos=\([^)]*\) rot=\(0, [1-9]", After(o, "show Canvas/passPanel"));
         Assert.Contains("unlockBtn", After(o, "show Canvas/passPanel"));
         Assert.Contains("[sdk] openAd unlock_cannon -> watched", After(o, "click Canvas/passPanel/unlockBtn"));
         Assert.Contains("gamePanel", After(o, "show Canvas"));
