@@ -132,7 +132,9 @@ public static class Scenes
         Obj("GoBackRotate", level, new Vector3(3, 6, 0), typeof(CannonShot_GoBackRotateCol));
         Obj("GoBackMove", level, new Vector3(-4, 0, 0), typeof(CannonShot_GoBackTranformCol)).GetComponent<CannonShot_GoBackTranformCol>().V3 = new Vector3(2, 0, 0);
         GameObject center = Obj("RoAroundCenter", level, new Vector3(0, 7, 0));
-        Obj("RoAround", level, new Vector3(1, 7, 0), typeof(CannonShot_GoBackRoAroundCol)).GetComponent<CannonShot_GoBackRoAroundCol>().AroundPos = center.transform;
+        CannonShot_GoBackRoAroundCol around = Obj("RoAround", level, new Vector3(1, 7, 0), typeof(CannonShot_GoBackRoAroundCol)).GetComponent<CannonShot_GoBackRoAroundCol>();
+        around.AroundPos = center.transform;
+        around.GoBack_TimeJianGe = 1;
 
         GameObject line = Obj("Line", level, new Vector3(0, 8, 0), typeof(CannonShot_LineCol));
         Muzzle(line.transform);

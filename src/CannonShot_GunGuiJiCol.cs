@@ -49,7 +49,7 @@ public class CannonShot_GunGuiJiCol : MonoBehaviour
         {
             MonoSingleton<TimersManager>.Instance.SetLoopableTimer(this, 0.01f, () =>
             {
-                if (isPress)
+                if (gunCol.isPress)
                 {
                     //生成辅助轨迹点对象
                     ball2d = PoolManager.Pools["GuiJi"].Spawn("guiji1");

@@ -68,10 +68,9 @@ public class CannonShot_LineCol : MonoBehaviour
             //ball.GetComponent<Rigidbody2D>().velocity 判定子弹是否拥有加速度
             if (!isBallMove)
             {
-                isBallMove = true;
-
                 if (ball.GetComponent<Rigidbody2D>().velocity != Vector2.zero)
                 {
+                    isBallMove = true;
                     velocity = ball.GetComponent<Rigidbody2D>().velocity;
                     Debug.Log(velocity);
                     setTrajectoryPoints(transform.position, velocity);
