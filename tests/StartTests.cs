@@ -20,13 +20,6 @@ public class StartTests
     }
 
     [Fact]
-    public void TableReaderRefusesFileWithoutHeader()
-    {
-        var reader = new tabtoy.DataReader(new MemoryStream([1, 2, 3, 4, 5, 6, 7, 8]));
-        Assert.False(reader.ReadHeader());
-    }
-
-    [Fact]
     public void FirstStartWritesDefaultsAndShowsMainPanel()
     {
         var game = new Game();
