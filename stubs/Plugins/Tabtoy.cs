@@ -40,7 +40,7 @@ namespace tabtoy
 
         public int ReadInt32() => reader.ReadInt32();
 
-        public string ReadString() => Encoding.UTF8.GetString(reader.ReadBytes(reader.ReadInt32()));
+        private string ReadString() => Encoding.UTF8.GetString(reader.ReadBytes(reader.ReadInt32()));
 
         public T ReadStruct<T>(Action<T, DataReader> handler) where T : new()
         {

@@ -516,10 +516,6 @@ namespace UnityEngine
             {
                 c.until = until.predicate;
             }
-            else if (wait is Coroutine inner)
-            {
-                c.until = () => inner.done;
-            }
         }
 
         internal static Object Instantiate(Object original, Transform parent)

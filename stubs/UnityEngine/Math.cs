@@ -181,7 +181,6 @@ namespace UnityEngine
             return v + t * q.w + Vector3.Cross(u, t);
         }
 
-        public override string ToString() => eulerAngles.ToString();
     }
 
     public static class Mathf
@@ -240,9 +239,6 @@ namespace UnityEngine
 
         /// <summary>From min up to, but not including, max.</summary>
         public static int Range(int min, int max) => max <= min ? min : random.Next(min, max);
-
-        /// <summary>From min to max, both included.</summary>
-        public static float Range(float min, float max) => min + (float)random.NextDouble() * (max - min);
 
         public static Vector2 insideUnitCircle
         {

@@ -35,7 +35,6 @@ namespace UnityEngine
         public static implicit operator bool(Object o) => o != null;
         public override bool Equals(object other) => other is Object o ? this == o : other == null && destroyed;
         public override int GetHashCode() => System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
-        public override string ToString() => name + " (" + GetType().Name + ")";
 
         /// <summary>Takes effect at the end of the frame.</summary>
         public static void Destroy(Object obj, float t = 0)
@@ -367,7 +366,6 @@ namespace UnityEngine
             }
         }
 
-        public bool isActiveAndEnabled => isEnabled && gameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour

@@ -8,9 +8,7 @@ namespace UnityEngine
     public enum ForceMode
     {
         Force,
-        Acceleration,
-        Impulse,
-        VelocityChange
+        Acceleration
     }
 
     public static class Physics
@@ -50,25 +48,11 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Force and Acceleration act over the next fixed step; Impulse and VelocityChange at once.</summary>
+        /// <summary>Acts over the next fixed step; Force is divided by the mass, Acceleration is not.</summary>
         public void AddForce(Vector3 f, ForceMode mode = ForceMode.Force)
         {
             sleeping = false;
-            switch (mode)
-            {
-                case ForceMode.Force:
-                    force += f / mass;
-                    break;
-                case ForceMode.Acceleration:
-                    force += f;
-                    break;
-                case ForceMode.Impulse:
-                    speed += f / mass;
-                    break;
-                default:
-                    speed += f;
-                    break;
-            }
+            force += mode == ForceMode.Force ? f / mass : f;
         }
 
         public void Sleep()
@@ -142,6 +126,5 @@ namespace UnityEngine
         }
 
         public Transform transform => gameObject.transform;
-        public Collider collider => gameObject.GetComponent<Collider>();
     }
 }

@@ -17,7 +17,6 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None,
         C,
         S,
         Escape
@@ -188,7 +187,6 @@ namespace UnityEngine
 
     public class SpriteRenderer : Renderer
     {
-        public Sprite sprite;
         public Color color = Color.white;
     }
 
@@ -306,12 +304,10 @@ namespace UnityEngine
     /// <summary>A download that is done at once: the urls here are local files.</summary>
     public class WWW
     {
-        public readonly string url;
         public bool isDone => true;
 
         public WWW(string url)
         {
-            this.url = url;
         }
     }
 }
