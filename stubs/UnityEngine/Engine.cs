@@ -236,10 +236,9 @@ namespace UnityEngine
                 {
                     Wake(b);
                 }
-                else if (b.live)
+                else
                 {
-                    b.live = false;
-                    Call(b, "OnDisable");
+                    Disable(b);
                 }
             }
         }
@@ -255,6 +254,15 @@ namespace UnityEngine
             {
                 b.live = true;
                 Call(b, "OnEnable");
+            }
+        }
+
+        private static void Disable(MonoBehaviour b)
+        {
+            if (b.live)
+            {
+                b.live = false;
+                Call(b, "OnDisable");
             }
         }
 
@@ -295,11 +303,7 @@ namespace UnityEngine
                     if (c is MonoBehaviour b)
                     {
                         coroutines.ForEach(r => r.done |= r.owner == b);
-                        if (b.live)
-                        {
-                            b.live = false;
-                            Call(b, "OnDisable");
-                        }
+                        Disable(b);
                     }
                     else if (c is Rigidbody body)
                     {
@@ -351,11 +355,7 @@ namespace UnityEngine
             {
                 if (component is MonoBehaviour b)
                 {
-                    if (b.live)
-                    {
-                        b.live = false;
-                        Call(b, "OnDisable");
-                    }
+                    Disable(b);
                     if (b.awoken)
                     {
                         Call(b, "OnDestroy");
