@@ -325,13 +325,14 @@ public static class Scenes
         Txt(skin, "tipTxt");
         Btn(skin, "gunBtn", "mark");
         Btn(skin, "bulletBtn", "mark");
-        Btn(UI(skin, "unlock").transform, "unlockBtn");
         Btn(skin, "getCoinBtn");
         Btn(skin, "closeBtn");
         Txt(skin, "coinCountTxt");
         UI(skin, "curretnChoose");
-        Transform tips = UI(skin, "tips").transform;
-        Txt(UI(tips, "price").transform, "buyBulletCoin");
+        Transform tips = UI(skin.Find("bulletView"), "tips").transform;
+        Transform price = UI(tips, "price").transform;
+        Txt(price, "buyBulletCoin");
+        Btn(price, "unlockBtn");
         Off(Txt(tips, "tip2"));
         Off(Txt(tips, "tip3"));
         List(skin, "skinPos", 19, (l, i) =>

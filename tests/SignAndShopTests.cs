@@ -72,28 +72,44 @@ public class SignAndShopTests
     }
 
     [Fact]
-    public void ShopSellsARandomLockedBallOfThePageAndRefusesTooFewCoins()
+    public void ShopSellsARandomLockedBallOfThePageAndRefusesTooFewCoinsOrNoPrice()
     {
-        var game = At(1, d => d["coinsCount"] = 1300);
-        string[] o = game.Play("click Canvas/mainPanel/skinBtn", "show Canvas/skinPanel/tips", "click Canvas/skinPanel/unlock/unlockBtn",
-            "show Canvas/skinPanel/coinCountTxt", "wait 1.1", "show Canvas/skinPanel/tips", "data",
-            "call Canvas/skinPanel CannonShot_SkinPanel.CurretnPage 1", "show Canvas/skinPanel/tips", "click Canvas/skinPanel/unlock/unlockBtn",
-            "wait 1.1", "click Canvas/skinPanel/unlock/unlockBtn", "show Canvas/skinPanel/tipTxt", "wait 1.1", "show Canvas/skinPanel/tipTxt",
-            "call Canvas/skinPanel CannonShot_SkinPanel.CurretnPage 3", "show Canvas/skinPanel/tips");
+        var game = At(1, d =>
+        {
+            d["coinsCount"] = 1800;
+            d["coinList2"] = new System.Text.Json.Nodes.JsonArray(1000);
+            for (int i = 9; i < 17; i++)
+            {
+                d["bulletList"]![i] = true;
+            }
+        });
+        const string buy = "click Canvas/skinPanel/bulletView/tips/price/unlockBtn";
+        string[] o = game.Play("click Canvas/mainPanel/skinBtn", "show Canvas/skinPanel/bulletView/tips", buy,
+            "show Canvas/skinPanel/coinCountTxt", "wait 1.1", "show Canvas/skinPanel/bulletView/tips", buy, "wait 1.1", "data",
+            "call Canvas/skinPanel CannonShot_SkinPanel.CurretnPage 1", "show Canvas/skinPanel/bulletView/tips", buy,
+            "wait 1.1", "show Canvas/skinPanel/bulletView/tips", buy, "call Canvas/skinPanel CannonShot_SkinPanel.CurretnPage 0",
+            buy, "show Canvas/skinPanel/tipTxt", "wait 1.1", "show Canvas/skinPanel/tipTxt",
+            "call Canvas/skinPanel CannonShot_SkinPanel.CurretnPage 3", "show Canvas/skinPanel/bulletView/tips", buy,
+            "click Canvas/skinPanel/gunBtn", "show Canvas/skinPanel");
         Assert.Contains("buyBulletCoin \"250\"", o[2]);
-        Assert.Contains("coinCountTxt \"1050\"", o[4]);
+        Assert.Contains("coinCountTxt \"1550\"", o[4]);
         Assert.Contains("buyBulletCoin \"500\"", o[6]);
-        int first = (int)System.Text.Json.Nodes.JsonNode.Parse(o[7][5..])!["currentBulletID"]!;
-        Assert.InRange(first, 1, 8);
-        Assert.Contains("buyBulletCoin \"1000\"", o[9]);
-        Assert.Contains("tipTxt", o[13]);
-        Assert.Equal("show Canvas/skinPanel/tipTxt", o[15]);
-        Assert.Contains("tip3", o[17]);
+        var saved = System.Text.Json.Nodes.JsonNode.Parse(o[9][5..])!;
+        Assert.Equal(3, saved["bulletList"]!.AsArray().Take(9).Count(b => (bool)b!));
+        Assert.Contains("buyBulletCoin \"1000\"", o[11]);
+        Assert.DoesNotContain("price", o[14]);
+        Assert.Contains("unlockBtn is not active", o[15]);
+        Assert.Contains("tipTxt", o[18]);
+        Assert.Equal("show Canvas/skinPanel/tipTxt", o[20]);
+        Assert.Contains("tip3", o[22]);
+        Assert.DoesNotContain("price", o[22]);
+        Assert.Contains("unlockBtn is not active", o[23]);
+        Assert.DoesNotContain("tips", o[25]);
         var data = game.Data;
         Assert.Equal(50, (int)data["coinsCount"]!);
-        Assert.InRange((int)data["currentBulletID"]!, 9, 17);
-        Assert.Equal(3, data["bulletList"]!.AsArray().Count(b => (bool)b!));
-        Assert.Equal(8, data["coinList2"]!.AsArray().Count);
+        Assert.Equal(17, (int)data["currentBulletID"]!);
+        Assert.Equal(12, data["bulletList"]!.AsArray().Count(b => (bool)b!));
+        Assert.Empty(data["coinList2"]!.AsArray());
     }
 
     [Fact]
