@@ -135,7 +135,7 @@ public class CannonShot_BallCol : MonoBehaviour
                 // Stars fly only after the count goes past winCount.
                 if (Singleton<CannonShot_DataManager>.Instance.currentCount > MonoSingleton<CannonShot_GamePanel>.Instance.winCount)
                 {
-                    Star1 = PoolManager.Pools["TX"].Spawn("star");
+                    Transform star1 = Star1 = PoolManager.Pools["TX"].Spawn("star");
                     // Spawns the star at a random point within radius 3 of the bucket.
                     Vector2 vv = Random.insideUnitCircle * 3;
                     Star1.position = new Vector3(other.transform.position.x + vv.x, other.transform.position.y + vv.y, other.transform.position.z);
@@ -147,10 +147,10 @@ public class CannonShot_BallCol : MonoBehaviour
                     // The -1.5 z offset keeps the flying star in front of the scene.
                     Star1.transform.DOMove(v3 + new Vector3(0, 0, -1.5f), 1.2f).SetEase(Ease.InQuint).OnComplete(() =>
                     {
-                        PoolManager.Pools["TX"].Despawn(Star1);
+                        PoolManager.Pools["TX"].Despawn(star1);
                     });
 
-                    Star2 = PoolManager.Pools["TX"].Spawn("star");
+                    Transform star2 = Star2 = PoolManager.Pools["TX"].Spawn("star");
                     Vector2 vv1 = Random.insideUnitCircle * 3;
                     Star2.position = new Vector3(other.transform.position.x + vv1.x, other.transform.position.y + vv1.y, other.transform.position.z);
                     v3 = MonoSingleton<CannonShot_GamePanel>.Instance.starImg[MonoSingleton<CannonShot_GamePanel>.Instance.index].transform.position;
@@ -159,7 +159,7 @@ public class CannonShot_BallCol : MonoBehaviour
                     MonoSingleton<CannonShot_GamePanel>.Instance.UpdateUI();
                     Star2.transform.DOMove(v3 + new Vector3(0, 0, -1.5f), 1.2f).SetEase(Ease.InQuint).OnComplete(() =>
                     {
-                        PoolManager.Pools["TX"].Despawn(Star2);
+                        PoolManager.Pools["TX"].Despawn(star2);
                     });
                 }
                 

@@ -141,6 +141,15 @@ public class PlayTests
     }
 
     [Fact]
+    public void StarsOfABallLandingAgainWhileTheyFlyAreStillDespawned()
+    {
+        IEnumerable<string> shots = Enumerable.Range(0, 13).SelectMany(_ => new[] { FireDown, FireUp, "wait 0.5", "land 0" });
+        string[] o = At(1).Play([Start, .. shots, "show Canvas/gamePanel/stars/starImg", "wait 2", "show TX"]);
+        Assert.Contains("bar0 fill=0.5 ", After(o, "show Canvas/gamePanel/stars/starImg"));
+        Assert.DoesNotContain("star(Clone)", After(o, "show TX"));
+    }
+
+    [Fact]
     public void BucketPitchRisesForQuickBallsAndStartsAgainAfterASecond()
     {
         string[] o = At(1).Play(Start, FireDown, "wait 1.5", "land 0", "land 0", "wait 1.1", "land 0");

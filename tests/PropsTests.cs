@@ -129,4 +129,12 @@ public class PropsTests
         Assert.DoesNotContain("hidden", first);
         Assert.NotEqual(first, later);
     }
+
+    [Fact]
+    public void ATurningCannonsAimLineShowsAgainAfterARestart()
+    {
+        string[] o = At(4).Play(Start, "wait 1", "click Canvas/gamePanel/reStartBtn", Start, "wait 1", "show GameCol/Guan/Lv4(Clone)/Gun1");
+        Assert.Equal(9, Regex.Count(o[6], @"guiji\(Clone\)"));
+        Assert.DoesNotContain("hidden", o[6]);
+    }
 }

@@ -54,7 +54,7 @@ namespace Timers
             timers.RemoveAll(t => t.Delegate() == action);
         }
 
-        void Update()
+        void LateUpdate()
         {
             foreach (Timer timer in timers.ToArray())
             {
