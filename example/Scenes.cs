@@ -471,11 +471,13 @@ public static class Scenes
     public static void EasyTouchDemo()
     {
         Camera("Main Camera", 5).tag = "MainCamera";
-        Camera("cam2", 5);
-        Camera("cam3", 5);
+        // cam2 sees only Layer9's holder and cam3 only Layer10's; the main camera sees Layer8's.
+        Camera("cam2", 5).transform.position = new Vector3(20, 0, -10);
+        Camera("cam3", 5).transform.position = new Vector3(40, 0, -10);
         for (int layer = 8; layer <= 10; layer++)
         {
             GameObject holder = new GameObject("Layer" + layer);
+            holder.transform.position = new Vector3((layer - 8) * 20, 0, 0);
             Shape("Cube", holder.transform, layer);
             Shape("Sphere", holder.transform, layer);
         }

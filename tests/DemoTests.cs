@@ -40,24 +40,30 @@ public class DemoTests
     }
 
     [Fact]
-    public void TapsSelectCubesOnPickableLayersThroughTheSamples()
+    public void TapsSelectCubesOnPickableLayersSeenByAKeptCamera()
     {
         const string Red = "Cube color=(1, 0, 0, 1)";
         const string Blue = "Cube color=(0.24, 0.56, 0.79, 1)";
-        string[] o = new Game().Play("scene EasyTouchDemo", "tap Layer8/Cube", "show Layer8", "tap Layer9/Cube", "show Layer8", "show Layer9",
-            "tap Layer10/Sphere", "show Layer9", "call MultiCameraUI MultiCameraUI.AddCamera2 true", "call MultiCameraUI MultiCameraUI.AddCamera3 true",
-            "call MultiCameraUI MultiCameraUI.AddCamera2 false", "call MultiLayerUI MultiLayerUI.Layer1 false", "tap Layer8/Cube",
-            "tap Layer9/Cube", "call MultiLayerUI MultiLayerUI.Layer1 true", "tap Layer8/Cube", "call MultiLayerUI MultiLayerUI.SetAutoSelect false",
-            "tap Layer10/Cube", "show Layer10");
+        string[] o = new Game().Play("scene EasyTouchDemo", "tap Layer8/Cube", "show Layer8", "tap Layer9/Cube",
+            "call MultiCameraUI MultiCameraUI.AddCamera2 true", "tap Layer9/Cube", "show Layer8", "show Layer9",
+            "call MultiCameraUI MultiCameraUI.AddCamera2 false", "tap Layer9/Cube", "call MultiCameraUI MultiCameraUI.AddCamera3 true",
+            "call MultiCameraUI MultiCameraUI.AddCamera3 true", "tap Layer10/Sphere", "tap CubeSelect", "call MultiLayerUI MultiLayerUI.Layer1 false",
+            "tap Layer8/Cube", "call MultiLayerUI MultiLayerUI.Layer1 true", "tap Layer8/Cube", "call MultiLayerUI MultiLayerUI.SetAutoSelect false",
+            "tap Layer10/Cube", "show Layer10",
+            "call MultiLayerUI MultiLayerUI.SetAutoSelect true", "scene EasyTouchDemo", "tap Layer8/Cube");
+        Assert.Equal("tap Layer8/Cube\ntap picked Cube, cameras: Main Camera", o[2]);
         Assert.Contains(Red, o[3]);
-        Assert.Contains(Blue, o[5]);
-        Assert.Contains(Red, o[6]);
-        Assert.Contains("tap picked Sphere", o[7]);
+        Assert.Contains("tap picked nothing", o[4]);
+        Assert.Equal("tap Layer9/Cube\ntap picked Cube, cameras: Main Camera, cam2", o[6]);
+        Assert.Contains(Blue, o[7]);
         Assert.Contains(Red, o[8]);
-        Assert.Contains("tap picked nothing, cameras: cam3", o[13]);
-        Assert.Contains("tap picked Cube, cameras: cam3", o[14]);
-        Assert.Contains("tap picked Cube", o[16]);
-        Assert.Contains("tap picked nothing", o[18]);
-        Assert.Contains(Blue, o[19]);
+        Assert.Equal("tap Layer9/Cube\ntap picked nothing, cameras: Main Camera", o[10]);
+        Assert.Equal("tap Layer10/Sphere\ntap picked Sphere, cameras: Main Camera, cam3", o[13]);
+        Assert.Contains("tap picked nothing", o[14]);
+        Assert.Contains("tap picked nothing", o[16]);
+        Assert.Contains("tap picked Cube", o[18]);
+        Assert.Contains("tap picked nothing", o[20]);
+        Assert.Contains(Blue, o[21]);
+        Assert.Equal("tap Layer8/Cube\ntap picked Cube, cameras: Main Camera", o[24]);
     }
 }
