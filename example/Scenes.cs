@@ -320,7 +320,8 @@ public static class Scenes
 
         Transform skin = Off(UI(c, "skinPanel", typeof(CannonShot_SkinPanel))).transform;
         List(UI(skin, "gunView").transform, "gunList", 19, (l, i) => Item<CannonShot_GunItems>(l, "gun", i));
-        List(UI(skin, "bulletView").transform, "bulletList", 4, (l, page) =>
+        Transform bulletView = UI(skin, "bulletView").transform;
+        List(bulletView, "bulletList", 4, (l, page) =>
             List(l, "page" + page, page < 3 ? 9 : 6, (p, i) => Item<CannonShot_BulletItems>(p, "bullet", page * 9 + i)).gameObject);
         Txt(skin, "tipTxt");
         Btn(skin, "gunBtn", "mark");
@@ -329,7 +330,7 @@ public static class Scenes
         Btn(skin, "closeBtn");
         Txt(skin, "coinCountTxt");
         UI(skin, "curretnChoose");
-        Transform tips = UI(skin.Find("bulletView"), "tips").transform;
+        Transform tips = UI(bulletView, "tips").transform;
         Transform price = UI(tips, "price").transform;
         Txt(price, "buyBulletCoin");
         Btn(price, "unlockBtn");

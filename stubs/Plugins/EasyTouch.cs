@@ -44,10 +44,11 @@ namespace HedgehogTeam.EasyTouch
         private static void KeepCameras()
         {
             Cameras.RemoveAll(c => c == null);
-            if (Camera.main != null && Camera.main != mainKept)
+            Camera main = Camera.main;
+            if (main != null && main != mainKept)
             {
-                mainKept = Camera.main;
-                Cameras.Insert(0, mainKept);
+                mainKept = main;
+                Cameras.Insert(0, main);
             }
         }
 
