@@ -129,7 +129,7 @@ public static class Scenes
         GameObject hold = Obj("RotateBtn", level, new Vector3(3, -9, 0), typeof(RectTransform), typeof(Image), typeof(CannonShot_RotateObjCol));
         hold.GetComponent<CannonShot_RotateObjCol>().RotateObj = rotator.transform;
         Obj("SelfRotate", level, new Vector3(-3, 6, 0), typeof(CannonShot_SelfRotateCol));
-        Obj("GoBackRotate", level, new Vector3(3, 6, 0), typeof(CannonShot_GoBackRotateCol));
+        Obj("GoBackRotate", level, new Vector3(3, 6, 0), typeof(CannonShot_GoBackRotateCol)).GetComponent<CannonShot_GoBackRotateCol>().RotateTime = 1;
         Obj("GoBackMove", level, new Vector3(-4, 0, 0), typeof(CannonShot_GoBackTranformCol)).GetComponent<CannonShot_GoBackTranformCol>().V3 = new Vector3(2, 0, 0);
         GameObject center = Obj("RoAroundCenter", level, new Vector3(0, 7, 0));
         CannonShot_GoBackRoAroundCol around = Obj("RoAround", level, new Vector3(1, 7, 0), typeof(CannonShot_GoBackRoAroundCol)).GetComponent<CannonShot_GoBackRoAroundCol>();

@@ -149,7 +149,8 @@ public class CannonShot_BoxBtnItems : MonoBehaviour
     IEnumerator InitCoin()
     {
         coinsImg = new List<Transform>();
-        for (int i = 0; i < Random.Range(20, 26); i++)
+        int coinNum = Random.Range(20, 26);
+        for (int i = 0; i < coinNum; i++)
         {
             Transform coin = PathologicalGames.PoolManager.Pools["UIPool"].Spawn("coin");
             coinsImg.Add(coin);

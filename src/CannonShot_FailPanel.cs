@@ -100,6 +100,7 @@ public class CannonShot_FailPanel : MonoBehaviour
     {
         WWW targetFile = new WWW(url);
         yield return new WaitUntil(() => targetFile.isDone);
+        targetFile.Dispose();
         button.GetComponent<VideoPlayer>().url= url;
         if (!button.gameObject.activeInHierarchy)
         {

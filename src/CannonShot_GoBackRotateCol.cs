@@ -19,7 +19,7 @@ public class CannonShot_GoBackRotateCol : MonoBehaviour
 
     IEnumerator RotateSelf()
     {
-        tw = transform.DORotate(transform.rotation.eulerAngles - new Vector3(0, 0, RoateAngle), 3, RotateMode.Fast).SetAutoKill(false);
+        tw = transform.DORotate(transform.rotation.eulerAngles - new Vector3(0, 0, RoateAngle), RotateTime, RotateMode.Fast).SetAutoKill(false);
         while (true)
         {
             yield return new WaitForSeconds(RotateTime + WaitTime);

@@ -243,7 +243,8 @@ public class CannonShot_PassPanel : MonoBehaviour
 
     IEnumerator InitCoin()
     {
-        for (int i = 0; i < UnityEngine.Random.Range(10, 15); i++)
+        int coinNum = UnityEngine.Random.Range(10, 15);
+        for (int i = 0; i < coinNum; i++)
         {
             Transform coin = PoolManager.Pools["UIPool"].Spawn("coin");
             Vector2 dir = UnityEngine.Random.insideUnitCircle * 0.5f;
@@ -470,6 +471,7 @@ public class CannonShot_PassPanel : MonoBehaviour
     {
         WWW targetFile = new WWW(url);
         yield return new WaitUntil(() => targetFile.isDone);
+        targetFile.Dispose();
         button.GetComponent<UnityEngine.Video.VideoPlayer>().url = url;
         if (button.gameObject.activeInHierarchy == false)
         {

@@ -98,6 +98,7 @@ public class CannonShot_RevivePanel : MonoBehaviour
 
     private void OnDisable()
     {
+        reviveBtn.transform.DOKill();
         reviveBtn.transform.localScale = new Vector3(1, 1, 1);
     }
 }

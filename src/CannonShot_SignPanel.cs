@@ -96,7 +96,7 @@ public class CannonShot_SignPanel : MonoBehaviour
             return;
         }
 
-        if (continuousSignTimes > 7)
+        if (continuousSignTimes >= 7 && lygame.GameSign.isNeedSign(Singleton<Const>.Instance.modeId))
         {
             lygame.GameSign.resetSignNum(Singleton<Const>.Instance.modeId);
 
@@ -226,6 +226,7 @@ public class CannonShot_SignPanel : MonoBehaviour
                             data.gunList[17] = true;
                             data.currentGunID = 17;
                             Singleton<CannonShot_DataManager>.Instance.SaveByJson();
+                            CheckItemStatus();
                         }
                         else
                         {
@@ -353,6 +354,7 @@ public class CannonShot_SignPanel : MonoBehaviour
                                     data.gunList[17] = true;
                                     data.currentGunID = 17;
                                     Singleton<CannonShot_DataManager>.Instance.SaveByJson();
+                                    CheckItemStatus();
                                 }
                                 else
                                 {
@@ -389,7 +391,8 @@ public class CannonShot_SignPanel : MonoBehaviour
 
         coinsImg = new List<Transform>();
 
-        for (int i = 0; i < Random.Range(20, 26); i++)
+        int coinNum = Random.Range(20, 26);
+        for (int i = 0; i < coinNum; i++)
         {
             Transform coin = PoolManager.Pools["UIPool"].Spawn("coin");
             coinsImg.Add(coin);

@@ -34,6 +34,7 @@ public class CannonShot_SkinPanel : MonoBehaviour
 
         coinCountTxt.text = "" + data.coinsCount;
         tipTxt.SetActive(false);
+        unlockBtn.interactable = true;
         OpenBulletListView();
 
         if (lygame.LyAds.isAdReady(Singleton<Const>.Instance.AdList[4]))
@@ -196,6 +197,7 @@ public class CannonShot_SkinPanel : MonoBehaviour
             data.coinsCount -= int.Parse(buyBulletCoin.text);
             coinCountTxt.text = data.coinsCount.ToString();
             MonoSingleton<CannonShot_MainPanel>.Instance.coinCount.text = data.coinsCount.ToString();
+            unlockBtn.interactable = false;
             switch (currentPage)
             {
                 case 0:
@@ -241,7 +243,7 @@ public class CannonShot_SkinPanel : MonoBehaviour
         else
         {
             tipTxt.SetActive(true);
-            tipTxt.transform.DOLocalMoveY(transform.localPosition.y + 1, 1).SetEase(Ease.OutCirc).OnComplete(() =>
+            tipTxt.transform.DOLocalMoveY(tipTxt.transform.localPosition.y + 1, 1).SetEase(Ease.OutCirc).OnComplete(() =>
             {
                 tipTxt.transform.position = tipPos;
                 tipTxt.SetActive(false);
@@ -312,6 +314,7 @@ public class CannonShot_SkinPanel : MonoBehaviour
         data.currentBulletID = currentIndex;
         bulletList.GetChild(0).GetChild(currentIndex).GetChild(1).gameObject.SetActive(false);
         Singleton<CannonShot_DataManager>.Instance.SaveByJson();
+        unlockBtn.interactable = true;
         StopCoroutine("PageOneByRandom");
     }
 
@@ -347,6 +350,7 @@ public class CannonShot_SkinPanel : MonoBehaviour
         data.currentBulletID = currentIndex;
         bulletList.GetChild(1).GetChild(currentIndex - 9).GetChild(1).gameObject.SetActive(false);
         Singleton<CannonShot_DataManager>.Instance.SaveByJson();
+        unlockBtn.interactable = true;
         StopCoroutine("PageTwoByRandom");
     }
 

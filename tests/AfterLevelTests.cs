@@ -151,6 +151,13 @@ public class AfterLevelTests
         Assert.Contains("failPanel", o[^2]);
         Assert.DoesNotContain("revivePanel", o[^2]);
         Assert.DoesNotContain("gamePanel", o[^2]);
+
+        // Shown again after a give-up: one pulse, with no jumps from the first showing's tweens.
+        o = At(1).Play([Start, FireDown, "wait 8", "wait 2.7", "click Canvas/revivePanel/giveUpBtn", "click Canvas/failPanel/reTryBtn", FireDown, "wait 8",
+            .. Enumerable.Repeat(new[] { "wait 0.25", "show Canvas/revivePanel/reviveBtn" }, 24).SelectMany(c => c)]);
+        scales = o.Where(b => b.StartsWith("show Canvas/revivePanel/reviveBtn"))
+            .Select(b => Regex.Match(b, @"scale=\(([\d.]+)").Groups[1].Value).Select(v => v == "" ? 1 : double.Parse(v)).ToList();
+        Assert.All(scales.Zip(scales.Skip(1)), p => Assert.InRange(Math.Abs(p.Second - p.First), 0, 0.1));
     }
 
     [Fact]
@@ -239,16 +246,16 @@ public class AfterLevelTests
         Assert.DoesNotContain("giveUpBtn", o[10]);
         Assert.Equal(6, Regex.Count(o[10], "boxBtn locked"));
         Assert.Contains("boxBtn is not interactable", o[11]);
-        Assert.Contains("coinCount \"100\"", o[13]);
+        Assert.Contains("coinCount \"70\"", o[13]);
         Assert.Contains("giveUpBtn", o[13]);
         Assert.Contains("[sdk] openAd get_key -> watched", o[14]);
         Assert.Equal(3, Regex.Count(o[15], "    key pos"));
-        Assert.Equal(100, (int)game.Data["coinsCount"]!);
+        Assert.Equal(70, (int)game.Data["coinsCount"]!);
     }
 
     [Theory]
-    [InlineData(1, 9)]
-    [InlineData(11, 4)]
+    [InlineData(2, 9)]
+    [InlineData(8, 4)]
     public void KeyChestGivesTheFirstSkinFrom27OnTheNinthPickOrByChance(int seed, int pick)
     {
         var game = At(1, d => d["keyCount"] = 3);

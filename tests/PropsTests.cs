@@ -78,6 +78,7 @@ public class PropsTests
         Assert.Contains(300, swing);
         Assert.Contains(0, swing);
         Assert.All(swing, r => Assert.True(r == 0 || r >= 300));
+        Assert.True(swing.Count(r => r == 0 || r == 300) >= 6, "the swing takes its RotateTime of 1 s");
         Assert.Equal(-4, Series("GoBackMove", "pos", 0).Min(), 1);
         Assert.Equal(-2, Series("GoBackMove", "pos", 0).Max(), 1);
         float[] around = Series("RoAround", "rot", 2);

@@ -61,8 +61,9 @@ public class SignAndShopTests
 
     [Theory]
     [InlineData(8, 1)]
+    [InlineData(7, 1)]
     [InlineData(3, 2)]
-    public void AStreakOverSevenOrAMissedDayStartsAgainFromDayOne(int streak, int daysAgo)
+    public void AFullWeekOrAMissedDayStartsAgainFromDayOne(int streak, int daysAgo)
     {
         var game = SignedBefore(streak, daysAgo);
         string[] o = game.Play("show Canvas/signPanel/items", "click Canvas/signPanel/signBtn");
@@ -85,7 +86,7 @@ public class SignAndShopTests
         });
         const string buy = "click Canvas/skinPanel/bulletView/tips/price/unlockBtn";
         string[] o = game.Play("click Canvas/mainPanel/skinBtn", "show Canvas/skinPanel/bulletView/tips", buy,
-            "show Canvas/skinPanel/coinCountTxt", "wait 1.1", "show Canvas/skinPanel/bulletView/tips", buy, "wait 1.1", "data",
+            "show Canvas/skinPanel/coinCountTxt", buy, "wait 1.1", "show Canvas/skinPanel/bulletView/tips", buy, "wait 1.1", "data",
             "call Canvas/skinPanel CannonShot_SkinPanel.CurretnPage 1", "show Canvas/skinPanel/bulletView/tips", buy,
             "wait 1.1", "show Canvas/skinPanel/bulletView/tips", buy, "call Canvas/skinPanel CannonShot_SkinPanel.CurretnPage 0",
             buy, "show Canvas/skinPanel/tipTxt", "wait 1.1", "show Canvas/skinPanel/tipTxt",
@@ -93,18 +94,19 @@ public class SignAndShopTests
             "click Canvas/skinPanel/gunBtn", "show Canvas/skinPanel");
         Assert.Contains("buyBulletCoin \"250\"", o[2]);
         Assert.Contains("coinCountTxt \"1550\"", o[4]);
-        Assert.Contains("buyBulletCoin \"500\"", o[6]);
-        var saved = System.Text.Json.Nodes.JsonNode.Parse(o[9][5..])!;
+        Assert.Contains("unlockBtn is not interactable", o[5]);
+        Assert.Contains("buyBulletCoin \"500\"", o[7]);
+        var saved = System.Text.Json.Nodes.JsonNode.Parse(o[10][5..])!;
         Assert.Equal(3, saved["bulletList"]!.AsArray().Take(9).Count(b => (bool)b!));
-        Assert.Contains("buyBulletCoin \"1000\"", o[11]);
-        Assert.DoesNotContain("price", o[14]);
-        Assert.Contains("unlockBtn is not active", o[15]);
-        Assert.Contains("tipTxt", o[18]);
-        Assert.Equal("show Canvas/skinPanel/tipTxt", o[20]);
-        Assert.Contains("tip3", o[22]);
-        Assert.DoesNotContain("price", o[22]);
-        Assert.Contains("unlockBtn is not active", o[23]);
-        Assert.DoesNotContain("tips", o[25]);
+        Assert.Contains("buyBulletCoin \"1000\"", o[12]);
+        Assert.DoesNotContain("price", o[15]);
+        Assert.Contains("unlockBtn is not active", o[16]);
+        Assert.Contains("tipTxt", o[19]);
+        Assert.Equal("show Canvas/skinPanel/tipTxt", o[21]);
+        Assert.Contains("tip3", o[23]);
+        Assert.DoesNotContain("price", o[23]);
+        Assert.Contains("unlockBtn is not active", o[24]);
+        Assert.DoesNotContain("tips", o[26]);
         var data = game.Data;
         Assert.Equal(50, (int)data["coinsCount"]!);
         Assert.Equal(17, (int)data["currentBulletID"]!);

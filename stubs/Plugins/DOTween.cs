@@ -29,7 +29,7 @@ namespace DG.Tweening
     /// </summary>
     public class Tweener
     {
-        private readonly Transform target;
+        internal readonly Transform target;
         private readonly float duration;
         private readonly Action<float> apply;
         private Ease ease = Ease.OutQuad;
@@ -174,6 +174,12 @@ namespace DG.Tweening
         {
             Vector3 from = target.localScale;
             return new Tweener(target, duration, t => target.localScale = Vector3.LerpUnclamped(from, Vector3.one * endValue, t));
+        }
+
+        /// <summary>Stops every tween of this transform where it stands, without its OnComplete.</summary>
+        public static int DOKill(this Component target)
+        {
+            return DOTween.tweens.RemoveAll(tween => tween.target == target.transform);
         }
     }
 }

@@ -309,5 +309,9 @@ namespace UnityEngine
         public WWW(string url)
         {
         }
+
+        public void Dispose()
+        {
+        }
     }
 }

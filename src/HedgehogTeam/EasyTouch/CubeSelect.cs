@@ -13,7 +13,7 @@ namespace HedgehogTeam.EasyTouch
 		}
 		
 		// Unsubscribe
-		void OnDestroy()
+		void OnDisable()
 		{
 			EasyTouch.On_SimpleTap -= On_SimpleTap;
 		}
