@@ -139,8 +139,7 @@ public class AfterLevelTests
             "click Canvas/revivePanel/reviveBtn", "show Canvas"]);
         Assert.Contains("JiShiTxt \"10\"", o[4]);
         Assert.Contains("JiShiTxt \"9\"", o[6]);
-        var scales = o.Where(b => b.StartsWith("show Canvas/revivePanel/reviveBtn"))
-            .Select(b => Regex.Match(b, @"scale=\(([\d.]+)").Groups[1].Value).Select(v => v == "" ? 1 : double.Parse(v)).ToList();
+        var scales = Scales(o);
         Assert.InRange(scales.Min(), 0.85, 0.87);
         Assert.All(scales, s => Assert.InRange(s, 0.85, 1));
         Assert.Contains("[sdk] openAd game_fuhuo -> watched", o[^3]);
@@ -155,9 +154,11 @@ public class AfterLevelTests
         // Shown again after a give-up: one pulse, with no jumps from the first showing's tweens.
         o = At(1).Play([Start, FireDown, "wait 8", "wait 2.7", "click Canvas/revivePanel/giveUpBtn", "click Canvas/failPanel/reTryBtn", FireDown, "wait 8",
             .. Enumerable.Repeat(new[] { "wait 0.25", "show Canvas/revivePanel/reviveBtn" }, 24).SelectMany(c => c)]);
-        scales = o.Where(b => b.StartsWith("show Canvas/revivePanel/reviveBtn"))
-            .Select(b => Regex.Match(b, @"scale=\(([\d.]+)").Groups[1].Value).Select(v => v == "" ? 1 : double.Parse(v)).ToList();
+        scales = Scales(o);
         Assert.All(scales.Zip(scales.Skip(1)), p => Assert.InRange(Math.Abs(p.Second - p.First), 0, 0.1));
+
+        static List<double> Scales(string[] shown) => shown.Where(b => b.StartsWith("show Canvas/revivePanel/reviveBtn"))
+            .Select(b => Regex.Match(b, @"scale=\(([\d.]+)").Groups[1].Value).Select(v => v == "" ? 1 : double.Parse(v)).ToList();
     }
 
     [Fact]
