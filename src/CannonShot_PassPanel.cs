@@ -45,7 +45,7 @@ public class CannonShot_PassPanel : MonoBehaviour
     private int winCount;
     private int ballCount;
     private double schedule;
-    private Timer time;
+    private Timer timer;
     private void OnEnable()
     {
         data = Singleton<CannonShot_DataManager>.Instance.data;
@@ -298,7 +298,7 @@ public class CannonShot_PassPanel : MonoBehaviour
     {
         double count = data.currentSkinSchedule;
         bool isAdd = true;
-        time = MonoSingleton<TimersManager>.Instance.SetLoopableTimer(this, 0.1f, delegate
+        timer = MonoSingleton<TimersManager>.Instance.SetLoopableTimer(this, 0.1f, delegate
         {
             if (isAdd)
             {
@@ -505,9 +505,9 @@ public class CannonShot_PassPanel : MonoBehaviour
         skinBgImg.gameObject.SetActive(true);
         pifu.SetActive(false);
 
-        if (time!=null)
+        if (timer!=null)
         {
-            MonoSingleton<TimersManager>.Instance.ClearTimer(time.Delegate());
+            MonoSingleton<TimersManager>.Instance.ClearTimer(timer.Delegate());
         }
         
     }
