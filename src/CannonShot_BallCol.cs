@@ -220,7 +220,7 @@ public class CannonShot_BallCol : MonoBehaviour
             // Exit speed is scaled by the bed's BouncyValue; e.g. 1.5 turns a speed of 8 into 12.
             // The bed script sits on the collider's parent, and child 1 of that parent holds the
             // Animator.
-            transform.GetComponent<Rigidbody>().velocity *= collision.transform.parent.GetComponent<CannonShot_BouncyBedCol>().BouncyValue;
+            rigid.velocity *= collision.transform.parent.GetComponent<CannonShot_BouncyBedCol>().BouncyValue;
             collision.transform.parent.GetChild(1).GetComponent<Animator>().Play("dianzi",0,0);
         }
     }

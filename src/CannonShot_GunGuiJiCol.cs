@@ -25,7 +25,7 @@ public class CannonShot_GunGuiJiCol : MonoBehaviour
         isPress = gunCol.isPress;
 
         TrajectoryPointPrefeb = Resources.Load<GameObject>("Prefabs/guiji");
-        Force = transform.parent.GetComponent<CannonShot_GunCol>().Force;
+        Force = gunCol.Force;
         //将炮口对象作为辅助对象的父对象处理
         firePos = transform.GetChild(0);
         transform.GetChild(0).SetParent(transform.parent);

@@ -17,7 +17,7 @@ public class CannonShot_TongCol : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        animator = transform.GetComponentInChildren<Animator>().GetComponent<Animator>();
+        animator = transform.GetComponentInChildren<Animator>();
     }
 
     private void OnEnable()
@@ -35,7 +35,7 @@ public class CannonShot_TongCol : MonoBehaviour
     {
         if (other.tag == "Ball")
         {
-            transform.GetComponent<CannonShot_TongCol>().CurrentPassBallCounts++;
+            CurrentPassBallCounts++;
             if (Time.time - LastTime > 1f)
             { 
                 EnterTongPitch=1; 
